@@ -515,7 +515,7 @@ namespace Cyvino.Components.IME {
 				return yomi;
 			}
 
-			var felanguage = System.Runtime.InteropServices.Marshal.GetTypedObjectForIUnknown(pUnknown, typeof(IFELanguage)) as IFELanguage;
+			var felanguage = System.Runtime.InteropServices.Marshal.GetObjectForIUnknown(pUnknown) as IFELanguage;
 
 			result = felanguage.Open();
 			if (result != S_OK) {
@@ -536,9 +536,10 @@ namespace Cyvino.Components.IME {
 				return yomi;
 			}
 
-			// Reads the output string pointer at offset 4 and its length at offset 8 of the result
-			// block. These offsets hold only for the 32-bit layout.
-			yomi = Marshal.PtrToStringUni(Marshal.ReadIntPtr(pp, 4), Marshal.ReadInt16(pp, 8));
+			// Reads the output string pointer and its length from the result block. They follow the
+			// 4-byte size, each aligned to a pointer: offsets 4 and 8 in a 32-bit process, 8 and 16
+			// in a 64-bit one.
+			yomi = Marshal.PtrToStringUni(Marshal.ReadIntPtr(pp, System.IntPtr.Size), Marshal.ReadInt16(pp, 2 * System.IntPtr.Size));
 			felanguage.Close();
 			return yomi;
 		}
