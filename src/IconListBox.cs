@@ -700,7 +700,7 @@ namespace Cyvino.Components
                 //从头开始再查找一次，但在上面已经通过一次，所以到上次查询的位置结束即可
                 if (this.SelectedIndex > 0)
                 {
-                    for (int i = 0; i < this.SelectedIndex - 1; i++)
+                    for (int i = 0; i < this.SelectedIndex; i++)
                     {
                         IconListBoxItem iconListBoxItem = (IconListBoxItem)Items[i];
                         //开始比较
