@@ -1,4 +1,3 @@
-using Cyvino.Components;
 using Xunit;
 
 namespace Cyvino.Components.Tests
@@ -23,6 +22,13 @@ namespace Cyvino.Components.Tests
         public void StartsWithAcceptsPartialAndCompleteInputOnly(string typed, bool expected)
         {
             Assert.Equal(expected, IconListBox.Ime.StartsWith(IconListBox.Ime.GetRomaji("かっこ"), typed));
+        }
+
+        [Fact]
+        public void GetMessageGivesTheSystemTextOfAnHResult()
+        {
+            Assert.Equal("Class not registered\r\n", IME.ImeLanguage.GetMessage(unchecked((int)0x80040154)));
+            Assert.Equal("Unknown", IME.ImeLanguage.GetMessage(unchecked((int)0x80001234)));
         }
     }
 }
