@@ -1,6 +1,6 @@
 using System.Diagnostics;
-using System.Linq;
 using System.Drawing;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -169,7 +169,7 @@ namespace Cyvino.Components.Tests
                 });
                 Assert.Equal(2, list.Status);
                 Assert.Equal(3, list.DividePoint);
-                Assert.Equal(new[] { "two", "three", "one", "four" }, new[] { 0, 1, 2, 3 }.Select(i => ((IconListBoxItem)list.Items[i]).Text));
+                Assert.Equal(new[] { "two", "three", "one", "four" }, list.Items.Cast<IconListBoxItem>().Select(item => item.Text));
                 Assert.True(marker.GetPixel(list.ClientSize.Width / 2, 3 * 18).GetBrightness() < 0.2f);
             }
         }
