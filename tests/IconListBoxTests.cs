@@ -11,7 +11,7 @@ namespace Cyvino.Components.Tests
 {
     public class IconListBoxTests
     {
-        static Bitmap Solid(Color color, int width, int height)
+        internal static Bitmap Solid(Color color, int width, int height)
         {
             var bitmap = new Bitmap(width, height);
             using (var g = Graphics.FromImage(bitmap)) g.Clear(color);

@@ -8,10 +8,7 @@ namespace Cyvino.Components.Tests
     {
         static IconListView Show(Form form)
         {
-            var view = new IconListView { Size = new Size(200, 100) };
-            var selected = new Bitmap(7, 20);
-            using (var g = Graphics.FromImage(selected)) g.Clear(Color.Blue);
-            view.SelectedBackgroundImage = selected;
+            var view = new IconListView { Size = new Size(200, 100), SelectedBackgroundImage = IconListBoxTests.Solid(Color.Blue, 7, 20) };
             form.Controls.Add(view);
             form.Show();
             return view;
