@@ -101,7 +101,8 @@ static HRESULT FELanguage_GetJMorphResult(FELanguage *self, uint32_t dwRequest, 
 {
 	if (dwRequest != FELANG_REQ_REV)
 		return E_NOTIMPL;
-	MORRSLT *result = calloc(1, sizeof(MORRSLT) + (cwchInput + 1) * sizeof(WCHAR));
+	size_t size = sizeof(MORRSLT) + (cwchInput + 1) * sizeof(WCHAR);
+	MORRSLT *result = calloc(1, size);
 	if (result == NULL)
 		return E_OUTOFMEMORY;
 	WCHAR *output = (WCHAR *)(result + 1);
@@ -110,7 +111,7 @@ static HRESULT FELanguage_GetJMorphResult(FELanguage *self, uint32_t dwRequest, 
 		/* Katakana ァ (U+30A1) to ヶ (U+30F6) lie 0x60 above their hiragana. */
 		output[i] = (c >= 0x30A1 && c <= 0x30F6) ? c - 0x60 : c;
 	}
-	result->dwSize = sizeof(MORRSLT) + (cwchInput + 1) * sizeof(WCHAR);
+	result->dwSize = (uint32_t)size;
 	result->pwchOutput = output;
 	result->cchOutput = (uint16_t)cwchInput;
 	*ppResult = result;
