@@ -246,12 +246,12 @@ namespace Cyvino.Components
         {
             // The hovered index is absolute. dividePointTemp is the row boundary nearest y,
             // counted from TopIndex: with ItemHeight 18 and y 30, 30/18 is 1 and the remainder 12
-            // exceeds 9, giving 2. Below the last entry it is set to Items.Count.
+            // exceeds 9, giving 2. Below the last entry it is the boundary after the last entry.
             preSelectedIndex = this.TopIndex + y / ItemHeight;
             int dividePointTemp;
             if (preSelectedIndex >= Items.Count)
             {
-                dividePointTemp = Items.Count;
+                dividePointTemp = Items.Count - this.TopIndex;
             }
             else
             {
@@ -542,6 +542,10 @@ namespace Cyvino.Components
                         image = item.IconImage;
                         IconListBoxItem item1 = (IconListBoxItem)itemObject;
                         textString = item1.Text;
+                    }
+                    else
+                    {
+                        textString = itemObject.ToString();
                     }
                     // Text mode reserves 18 px on the left for a 16 by 16 icon drawn at (1, 1).
                     startX += 18;

@@ -67,6 +67,7 @@ namespace Cyvino.Components.Tests
             using (var form = new Form())
             {
                 var list = Show(form, "one", "two", "three");
+                list.Items.Add("four");
                 list.ViewMode = ViewMode.Text;
                 Assert.Equal("", list.Text);
                 Assert.Equal("", list.Data);
@@ -83,6 +84,7 @@ namespace Cyvino.Components.Tests
                 Assert.Equal(Color.Blue.ToArgb(), bitmap.GetPixel(right, 2 * 18 + 9).ToArgb());
                 Assert.Equal(Color.Lime.ToArgb(), bitmap.GetPixel(8, 8).ToArgb());
                 Assert.True(TextStart(bitmap, 0) >= 18);
+                Assert.True(TextStart(bitmap, 3) >= 18);
 
                 list.ViewMode = ViewMode.IconText;
                 bitmap = Draw(list);
@@ -182,6 +184,21 @@ namespace Cyvino.Components.Tests
                 var list = Show(form, "1", "2", "3", "4", "5", "6", "7", "8", "9", "10", "11", "12");
                 DragFirstRow(list, list.PointToScreen(new Point(0, list.ClientSize.Height - 4)).Y, (s, e) => { });
                 Assert.True(list.TopIndex > 0);
+            }
+        }
+
+        [Fact]
+        public void DropBelowTheLastEntryOfAScrolledListMovesTheItemToTheEnd()
+        {
+            using (var form = new Form())
+            {
+                var list = Show(form, "1", "2", "3", "4", "5", "6", "7", "8");
+                list.IntegralHeight = false;
+                list.TopIndex = 3;
+                Assert.True(list.TopIndex > 0);
+                object first = list.Items[list.TopIndex];
+                DragFirstRow(list, list.PointToScreen(new Point(0, list.ClientSize.Height - 2)).Y, (s, e) => { });
+                Assert.Same(first, list.Items[list.Items.Count - 1]);
             }
         }
     }
