@@ -59,6 +59,8 @@ namespace Cyvino.Components.IME {
 
 		private bool FInitialized;
 
+		private int FThreadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
+
 		/// <summary>
 		/// COM is uninitialized later only if CoInitialize returned S_OK here; any other result
 		/// leaves FInitialized false.
@@ -380,11 +382,12 @@ namespace Cyvino.Components.IME {
 		}
 
 		/// <summary>
-		/// The finalizer runs on the finalizer thread, so its CoUninitialize may not pair with the
-		/// thread that called CoInitialize.
+		/// The finalizer runs on the finalizer thread, where CoUninitialize would not pair with the
+		/// thread that called CoInitialize, so it runs only on that thread. An instance dropped
+		/// without Dispose leaves its thread's COM initialized.
 		/// </summary>
 		~ImeLanguage() {
-			if (FInitialized) {
+			if (FInitialized && System.Threading.Thread.CurrentThread.ManagedThreadId == FThreadId) {
 				ImeLanguage.CoUninitialize();
 			}
 		}
