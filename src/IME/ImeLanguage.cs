@@ -492,14 +492,14 @@ namespace Cyvino.Components.IME {
 
 		/// <summary>
 		/// Returns the reading that MSIME.Japan gives for str, or an empty string on any failure.
-		/// Every failure path calls Dispose, which ends this instance's COM initialization.
+		/// A failure leaves this instance's COM initialization in place, so later calls can succeed.
+		/// The input method object and the result block are released before returning.
 		/// </summary>
 		public string GetYomi(string str) {
 			string yomi = string.Empty;
 			System.Guid clsid;
 			int result = CLSIDFromString("MSIME.Japan", out clsid);
 			if (result != S_OK) {
-				Dispose();
 				return yomi;
 			}
 
@@ -514,15 +514,15 @@ namespace Cyvino.Components.IME {
 								out pUnknown);
 			if (result != S_OK) {
 				System.Console.WriteLine(ImeLanguage.GetMessage(result));
-				Dispose();
 				return yomi;
 			}
 
 			var felanguage = System.Runtime.InteropServices.Marshal.GetObjectForIUnknown(pUnknown) as IFELanguage;
+			Marshal.Release(pUnknown);
 
 			result = felanguage.Open();
 			if (result != S_OK) {
-				Dispose();
+				Marshal.ReleaseComObject(felanguage);
 				return yomi;
 			}
 
@@ -535,7 +535,8 @@ namespace Cyvino.Components.IME {
 								System.IntPtr.Zero,
 								out pp);
 			if (result != S_OK || pp == System.IntPtr.Zero) {
-				Dispose();
+				felanguage.Close();
+				Marshal.ReleaseComObject(felanguage);
 				return yomi;
 			}
 
@@ -543,7 +544,9 @@ namespace Cyvino.Components.IME {
 			// 4-byte size, each aligned to a pointer: offsets 4 and 8 in a 32-bit process, 8 and 16
 			// in a 64-bit one.
 			yomi = Marshal.PtrToStringUni(Marshal.ReadIntPtr(pp, System.IntPtr.Size), Marshal.ReadInt16(pp, 2 * System.IntPtr.Size));
+			Marshal.FreeCoTaskMem(pp);
 			felanguage.Close();
+			Marshal.ReleaseComObject(felanguage);
 			return yomi;
 		}
 
