@@ -432,7 +432,8 @@ namespace Cyvino.Components
                 int fullWidth = this.ClientSize.Width;
                 int halfWidth = (fullWidth >> 1) + (fullWidth & 1);
                 //上面第一条
-                Pen pen1 = new Pen(new System.Drawing.Drawing2D.LinearGradientBrush(new Point(0, 0), new Point(halfWidth, 0), Color.LightGray, Color.Black));
+                Brush brush1 = new System.Drawing.Drawing2D.LinearGradientBrush(new Point(0, 0), new Point(halfWidth, 0), Color.LightGray, Color.Black);
+                Pen pen1 = new Pen(brush1);
                 try
                 {
                     e.Graphics.DrawLine(pen1, 0, y - 1, halfWidth, y - 1);
@@ -441,10 +442,12 @@ namespace Cyvino.Components
                 finally
                 {
                     if (pen1 != null) ((IDisposable)pen1).Dispose();
+                    brush1.Dispose();
                 }
 
                 //上面第二条:绘制右边 
-                Pen pen2 = new Pen(new System.Drawing.Drawing2D.LinearGradientBrush(new Point(0, 0), new Point(fullWidth - halfWidth - 1, 0), Color.Black, Color.LightGray));
+                Brush brush2 = new System.Drawing.Drawing2D.LinearGradientBrush(new Point(0, 0), new Point(fullWidth - halfWidth - 1, 0), Color.Black, Color.LightGray);
+                Pen pen2 = new Pen(brush2);
                 try
                 {
                     e.Graphics.DrawLine(pen2, halfWidth, y - 1, fullWidth, y - 1);
@@ -453,6 +456,7 @@ namespace Cyvino.Components
                 finally
                 {
                     if (pen2 != null) ((IDisposable)pen2).Dispose();
+                    brush2.Dispose();
                 }
 
                 //外边框
@@ -496,6 +500,7 @@ namespace Cyvino.Components
             }
             int itemIndex = IndexFromPoint(IconListBox.mousePoint);
             Rectangle itemRectangle = GetItemRectangle(itemIndex);
+            if (imageList != null) imageList.Dispose();
             imageList = new ImageList();
             imageList.ImageSize = this.SelectedItemImage.Size;
             imageList.Images.Add(this.SelectedItemImage);
@@ -644,6 +649,16 @@ namespace Cyvino.Components
                                 graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
                                 graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.SingleBitPerPixelGridFit;
                                 graphics.DrawString(textString, Font, foreBrush, 18, 0);
+                            }
+                        }
+                        //Icon+Text模式
+                        else
+                        {
+                            using (Brush foreBrush = new SolidBrush(Color.FromArgb(192, SystemColors.WindowText)))
+                            {
+                                graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
+                                graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.SingleBitPerPixelGridFit;
+                                graphics.DrawString(textString, Font, foreBrush, 1, 0);
                             }
                         }
                     }
@@ -800,6 +815,8 @@ namespace Cyvino.Components
                 {
                     components.Dispose();
                 }
+                if (backBuffer != null) backBuffer.Dispose();
+                if (selectedItemImage != null) selectedItemImage.Dispose();
             }
             base.Dispose(disposing);
         }

@@ -127,7 +127,7 @@ namespace Cyvino.Components
 				srcRct.Width = 3;
 				srcRct.Height = selectedBackgroundImage.Height;
 
-				dstRct.X = e.Bounds.Width - 3;
+				dstRct.X = e.Bounds.X + e.Bounds.Width - 3;
 				dstRct.Y = e.Bounds.Y;
 				dstRct.Width = 3;
 				dstRct.Height = e.Bounds.Height;
@@ -172,9 +172,9 @@ namespace Cyvino.Components
 		//大きさ変更
 		private void OnSizeChanged(object sender, EventArgs e) {
 			if (Visible) {
-				// This counts against Size.Height, which includes the border, while the
-				// constructor uses ClientRectangle.Height.
-				showItemCount = Items.Count == 0 || Items [0] == null || Items [0].Index < 0 ? 1 : Size.Height / Items [0].Bounds.Height;
+				// Counts against ClientRectangle.Height, as the constructor does, so the border is
+				// left out.
+				showItemCount = Items.Count == 0 || Items [0] == null || Items [0].Index < 0 ? 1 : ClientRectangle.Height / Items [0].Bounds.Height;
 				DoClientSizeChange();
 			}
 		}

@@ -51,7 +51,7 @@ namespace Cyvino.Components.Tests
                 view.Items.Add(new IconListViewItem("one"));
                 Assert.Equal(view.Items[0].Bounds.Height, view.ItemHeight);
                 view.Size = new Size(200, 160);
-                Assert.Equal(160 / view.ItemHeight, view.ShowItemCount);
+                Assert.Equal(view.ClientSize.Height / view.ItemHeight, view.ShowItemCount);
             }
         }
     }
