@@ -643,23 +643,14 @@ namespace Cyvino.Components
                             //绘制图边
                             if (image != null)
                                 graphics.DrawImage(image, new Rectangle(1, (1), 16, 16));
-                            //绘制文字
-                            using (Brush foreBrush = new SolidBrush(Color.FromArgb(192, SystemColors.WindowText)))
-                            {
-                                graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
-                                graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.SingleBitPerPixelGridFit;
-                                graphics.DrawString(textString, Font, foreBrush, 18, 0);
-                            }
                         }
-                        //Icon+Text模式
-                        else
+                        // The text starts past the icon in Text mode and at x 1 in IconText mode,
+                        // as on the row itself.
+                        using (Brush foreBrush = new SolidBrush(Color.FromArgb(192, SystemColors.WindowText)))
                         {
-                            using (Brush foreBrush = new SolidBrush(Color.FromArgb(192, SystemColors.WindowText)))
-                            {
-                                graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
-                                graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.SingleBitPerPixelGridFit;
-                                graphics.DrawString(textString, Font, foreBrush, 1, 0);
-                            }
+                            graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
+                            graphics.TextRenderingHint = System.Drawing.Text.TextRenderingHint.SingleBitPerPixelGridFit;
+                            graphics.DrawString(textString, Font, foreBrush, this.ViewMode == ViewMode.Text ? 18 : 1, 0);
                         }
                     }
                     finally
