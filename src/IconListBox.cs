@@ -432,55 +432,33 @@ namespace Cyvino.Components
                 int fullWidth = this.ClientSize.Width;
                 int halfWidth = (fullWidth >> 1) + (fullWidth & 1);
                 //上面第一条
-                Brush brush1 = new System.Drawing.Drawing2D.LinearGradientBrush(new Point(0, 0), new Point(halfWidth, 0), Color.LightGray, Color.Black);
-                Pen pen1 = new Pen(brush1);
-                try
+                using (Brush brush1 = new System.Drawing.Drawing2D.LinearGradientBrush(new Point(0, 0), new Point(halfWidth, 0), Color.LightGray, Color.Black))
+                using (Pen pen1 = new Pen(brush1))
                 {
                     e.Graphics.DrawLine(pen1, 0, y - 1, halfWidth, y - 1);
                     e.Graphics.DrawLine(pen1, 0, y, halfWidth, y);
                 }
-                finally
-                {
-                    if (pen1 != null) ((IDisposable)pen1).Dispose();
-                    brush1.Dispose();
-                }
 
                 //上面第二条:绘制右边 
-                Brush brush2 = new System.Drawing.Drawing2D.LinearGradientBrush(new Point(0, 0), new Point(fullWidth - halfWidth - 1, 0), Color.Black, Color.LightGray);
-                Pen pen2 = new Pen(brush2);
-                try
+                using (Brush brush2 = new System.Drawing.Drawing2D.LinearGradientBrush(new Point(0, 0), new Point(fullWidth - halfWidth - 1, 0), Color.Black, Color.LightGray))
+                using (Pen pen2 = new Pen(brush2))
                 {
                     e.Graphics.DrawLine(pen2, halfWidth, y - 1, fullWidth, y - 1);
                     e.Graphics.DrawLine(pen2, halfWidth, y, fullWidth, y);
                 }
-                finally
-                {
-                    if (pen2 != null) ((IDisposable)pen2).Dispose();
-                    brush2.Dispose();
-                }
 
                 //外边框
-                Pen pen3 = new Pen(Color.FromArgb(211, 211, 211));
-                try
+                using (Pen pen3 = new Pen(Color.FromArgb(211, 211, 211)))
                 {
                     e.Graphics.DrawLine(pen3, 0, y - 3, 0, y + 2);
                     e.Graphics.DrawLine(pen3, fullWidth - 1, y - 3, fullWidth - 1, y + 2);
                 }
-                finally
-                {
-                    if (pen3 != null) ((IDisposable)pen3).Dispose();
-                }
 
                 //内边框
-                Pen pen4 = new Pen(Color.FromArgb(208, 208, 208));
-                try
+                using (Pen pen4 = new Pen(Color.FromArgb(208, 208, 208)))
                 {
                     e.Graphics.DrawLine(pen4, 1, y - 2, 1, y + 1);
                     e.Graphics.DrawLine(pen4, fullWidth - 2, y - 2, fullWidth - 2, y + 1);
-                }
-                finally
-                {
-                    if (pen4 != null) ((IDisposable)pen4).Dispose();
                 }
             }
         }
@@ -531,8 +509,7 @@ namespace Cyvino.Components
                 backBuffer.Dispose();
                 backBuffer = new Bitmap(Size.Width, ItemHeight, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
             }
-            Graphics tempGraphics = Graphics.FromImage(backBuffer);
-            try
+            using (Graphics tempGraphics = Graphics.FromImage(backBuffer))
             {
                 int startX = e.Bounds.X;
                 Image image = null;
@@ -545,8 +522,7 @@ namespace Cyvino.Components
                     {
                         IconListBoxItem item = (IconListBoxItem)itemObject;
                         image = item.IconImage;
-                        IconListBoxItem item1 = (IconListBoxItem)itemObject;
-                        textString = item1.Text;
+                        textString = item.Text;
                     }
                     else
                     {
@@ -599,7 +575,7 @@ namespace Cyvino.Components
                 {
                     //绘制图边
                     if (image != null)
-                        tempGraphics.DrawImage(image, new Rectangle(1, (1), 16, 16));
+                        tempGraphics.DrawImage(image, new Rectangle(1, 1, 16, 16));
                     using (Brush foreBrush = new SolidBrush(SystemColors.WindowText))
                     {
                         tempGraphics.DrawString(textString, Font, foreBrush, 18, 1, StringFormat.GenericDefault);
@@ -633,8 +609,7 @@ namespace Cyvino.Components
                         selectedItemImage = new Bitmap(e.Bounds.Width, e.Bounds.Height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
                     }
 
-                    Graphics graphics = Graphics.FromImage(selectedItemImage);
-                    try
+                    using (Graphics graphics = Graphics.FromImage(selectedItemImage))
                     {
                         graphics.Clear(Color.Transparent);
                         //Text模式
@@ -642,7 +617,7 @@ namespace Cyvino.Components
                         {
                             //绘制图边
                             if (image != null)
-                                graphics.DrawImage(image, new Rectangle(1, (1), 16, 16));
+                                graphics.DrawImage(image, new Rectangle(1, 1, 16, 16));
                         }
                         // The text starts past the icon in Text mode and at x 1 in IconText mode,
                         // as on the row itself.
@@ -653,24 +628,15 @@ namespace Cyvino.Components
                             graphics.DrawString(textString, Font, foreBrush, this.ViewMode == ViewMode.Text ? 18 : 1, 0);
                         }
                     }
-                    finally
-                    {
-                        if (graphics != null) ((IDisposable)graphics).Dispose();
-                    }
                 }
-            }
-            finally
-            {
-                if (tempGraphics != null) ((IDisposable)tempGraphics).Dispose();
             }
         }
 
         //按下键盘
         public void SearchItem(char c)
         {
-            //lastSearchTime在一定时间超时时清空为最初始状态,10000000表示1秒
-            DateTime dt = System.DateTime.Now;
-            if (dt.Ticks - lastSearchTime > 10000000)
+            //lastSearchTime在一定时间超时时清空为最初始状态
+            if (DateTime.Now.Ticks - lastSearchTime > TimeSpan.TicksPerSecond)
             {
                 this.searchText.Length = 0;
                 searchTextSameChar = false;
