@@ -64,8 +64,8 @@ namespace Cyvino.Components
         //搜索字符串
         private StringBuilder searchText = new StringBuilder();
 
-        //搜索字符串是否全部相同
-        private bool searchTextSameChar = false;
+        //搜索字符串中是否有不同的字符
+        private bool searchTextHasDifferentChars = false;
 
         //用于拖放效果,触发时间间隔
         private long lastDnDTime = DateTime.Now.Ticks;
@@ -639,7 +639,7 @@ namespace Cyvino.Components
             if (DateTime.Now.Ticks - lastSearchTime > TimeSpan.TicksPerSecond)
             {
                 this.searchText.Length = 0;
-                searchTextSameChar = false;
+                searchTextHasDifferentChars = false;
             }
             lastSearchTime = DateTime.Now.Ticks;
 
@@ -647,18 +647,18 @@ namespace Cyvino.Components
             searchText.Append(c);
 
             //判断字符串中的字符是否相同
-            if (searchTextSameChar == false && searchText.Length > 1)
+            if (searchTextHasDifferentChars == false && searchText.Length > 1)
             {
-                // Despite its name, the flag turns true once the last two typed characters differ.
-                // It stays true until the search text is reset, because this test only runs while
-                // it is false. So "aa" keeps it false and "ab" turns it true.
-                searchTextSameChar = (searchText[searchText.Length - 1] == searchText[searchText.Length - 2]) ? false : true;
+                // The flag turns true once the last two typed characters differ. It stays true
+                // until the search text is reset, because this test only runs while it is false.
+                // So "aa" keeps it false and "ab" turns it true.
+                searchTextHasDifferentChars = searchText[searchText.Length - 1] != searchText[searchText.Length - 2];
             }
             // When true, the whole typed string is matched starting at the current selection,
             // inclusive. Otherwise only the last character is matched, starting after the
             // selection, so pressing one key repeatedly cycles through the entries that start with
             // it.
-            if (searchTextSameChar == true)
+            if (searchTextHasDifferentChars == true)
             {
                 for (int i = Math.Max(this.SelectedIndex, 0); i < Items.Count; i++)
                 {
@@ -672,7 +672,7 @@ namespace Cyvino.Components
                     }
                 }
 
-                //字符串全部相同，说明查找目标肯定是单个字符，与字符装在数组中的顺序无关
+                //字符串中有不同的字符，按整个字符串查找
                 //从头开始再查找一次，但在上面已经通过一次，所以到上次查询的位置结束即可
                 if (this.SelectedIndex > 0)
                 {
@@ -735,7 +735,7 @@ namespace Cyvino.Components
             {
                 // Hiding resets the type-ahead so the next show starts a fresh search.
                 searchText.Length = 0;
-                searchTextSameChar = false;
+                searchTextHasDifferentChars = false;
             }
         }
 
