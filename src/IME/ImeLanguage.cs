@@ -529,7 +529,7 @@ namespace Cyvino.Components.IME {
 			System.IntPtr pp;
 			result = felanguage.GetJMorphResult(
 								FELANG_REQ_REV,
-								0x40000100,// FELANG_CMODE_NOINVISIBLECHAR | FELANG_CMODE_PINYIN,
+								FELANG_CMODE_NOINVISIBLECHAR | FELANG_CMODE_PINYIN,
 								str.Length,
 								str,
 								System.IntPtr.Zero,
@@ -623,9 +623,7 @@ namespace Cyvino.Components.IME {
 		/// Returns the system text for an HRESULT, or "Unknown" when the system has none.
 		/// </summary>
 		public static string GetMessage(int errorCode) {
-			// The buffer capacity reuses FORMAT_MESSAGE_IGNORE_INSERTS as a size of 512
-			// characters.
-			StringBuilder lpBuffer = new StringBuilder(ImeLanguage.FORMAT_MESSAGE_IGNORE_INSERTS);
+			StringBuilder lpBuffer = new StringBuilder(512);
 			int len = ImeLanguage.FormatMessage(
 				ImeLanguage.FORMAT_MESSAGE_IGNORE_INSERTS | ImeLanguage.FORMAT_MESSAGE_FROM_SYSTEM | ImeLanguage.FORMAT_MESSAGE_ARGUMENT_ARRAY,
 				System.IntPtr.Zero, errorCode, 0, lpBuffer,
